@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# Builds getEvritraToken and the LYSDK2 stand-in, then runs the jobs under Mono as a user would,
+# each test in a fresh session. Ends with "N passed, N failed", and fails when a test did.
+set -u
+cd "$(dirname "$0")/.."
+bin=src/getEvritraToken/bin/Release/net48
+dotnet build src/getEvritraToken -c Release -nologo -v q || exit 1
+gcc -shared -fPIC -o $bin/libLYSDK2.so stubs/LYSDK2.c || exit 1
+root=$(mktemp -d)
+trap 'rm -rf "$root"' EXIT
+passed=0 failed=0
+
+# a new folder for evritra.json and a new SDK session
+fresh() {
+    tmp=$(mktemp -d -p "$root")
+    export XDG_DATA_HOME=$tmp/data LYSDK2_SESSION=$tmp/session
+    result="$tmp/data\\gt4t.net\\User Data\\Default\\evritra.json"
+}
+run() { timeout 60 xvfb-run -a mono "${exe:-$bin/getEvritraToken.exe}" "$@"; }
+# evritra.json as status|loginStatus|token|message
+written() {
+    python3 -c 'import json, sys; o = json.load(open(sys.argv[1]))
+print(o["status"], o["loginStatus"], o["token"], o["message"], sep="|")' "$result"
+}
+signedIn() { written | sed 's/^OK|True|[^|]\+|OK$/signed in/'; }
+expect() {
+    if [ "$2" = "$3" ]; then passed=$((passed + 1)); else failed=$((failed + 1)); echo "FAIL $1: got [$2], want [$3]"; fi
+}
+
+echo "$passed passed, $failed failed"
+[ "$failed" = 0 ]
