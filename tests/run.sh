@@ -27,5 +27,26 @@ expect() {
     if [ "$2" = "$3" ]; then passed=$((passed + 1)); else failed=$((failed + 1)); echo "FAIL $1: got [$2], want [$3]"; fi
 }
 
+fresh
+expect "checkLogin signed out prints" "$(run checkLogin | grep 'Login status')" "Login status: False"
+expect "checkLogin signed out writes" "$(written)" "OK|False||OK"
+
+fresh
+run login
+run logout >/dev/null
+expect "logout deletes evritra.json" "$(test -e "$result" && echo kept || echo deleted)" "deleted"
+run checkLogin >/dev/null
+expect "checkLogin after logout" "$(written)" "OK|False||OK"
+
+fresh
+printf '"' >"$LYSDK2_SESSION"
+run checkLogin >/dev/null
+expect "checkLogin on an answer that is not JSON" "$(written | cut -d'|' -f1,2)" "Error|False"
+
+fresh
+mkdir "$tmp/bin" && cp $bin/getEvritraToken.exe $bin/Newtonsoft.Json.dll "$tmp/bin"
+exe=$tmp/bin/getEvritraToken.exe run checkLogin >/dev/null
+expect "without LYSDK2 Init fails" "$(written | cut -d'|' -f1,4)" "Error|Initialization failed"
+
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]
