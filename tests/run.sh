@@ -33,6 +33,20 @@ expect "checkLogin signed out writes" "$(written)" "OK|False||OK"
 
 fresh
 run login
+expect "login signs in" "$(signedIn)" "signed in"
+token=$(written | cut -d'|' -f3)
+expect "checkLogin after login prints the token" "$(run checkLogin | grep Token)" "Token: $token"
+expect "checkLogin after login writes the token" "$(written)" "OK|True|$token|OK"
+
+fresh
+run >/dev/null
+expect "no argument signed out signs in" "$(signedIn)" "signed in"
+token=$(written | cut -d'|' -f3)
+run >/dev/null
+expect "no argument signed in keeps the session" "$(written)" "OK|True|$token|OK"
+
+fresh
+run login
 run logout >/dev/null
 expect "logout deletes evritra.json" "$(test -e "$result" && echo kept || echo deleted)" "deleted"
 run checkLogin >/dev/null
