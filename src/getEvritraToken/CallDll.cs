@@ -15,23 +15,23 @@ namespace getEvritraToken
 
         private const string dllFileName = "LYSDK2.dll";
 
-        [DllImport("LYSDK2.dll", EntryPoint = "LYSDK_LidInit", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(dllFileName, EntryPoint = "LYSDK_LidInit", CallingConvention = CallingConvention.StdCall)]
         private static extern int LYSDK_LidInit(string loginInfo, LYSDK_LOGIN_CALLBACK loginCallback, LYSDK_LOGOUT_CALLBACK logoutCallback);
 
 
-        [DllImport("LYSDK2.dll", EntryPoint = "LYSDK_LidClose", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(dllFileName, EntryPoint = "LYSDK_LidClose", CallingConvention = CallingConvention.StdCall)]
         private static extern int LYSDK_LidClose();
 
 
-        [DllImport("LYSDK2.dll", EntryPoint = "LYSDK_LidGetLoginStatus", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(dllFileName, EntryPoint = "LYSDK_LidGetLoginStatus", CallingConvention = CallingConvention.StdCall)]
         private static extern int LYSDK_LidGetLoginStatus(StringBuilder sbInfo, int bufLen);
 
 
-        [DllImport("LYSDK2.dll", EntryPoint = "LYSDK_LidLogin", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(dllFileName, EntryPoint = "LYSDK_LidLogin", CallingConvention = CallingConvention.StdCall)]
         private static extern int LYSDK_LidLogin(nint hwnd);
 
 
-        [DllImport("LYSDK2.dll", EntryPoint = "LYSDK_LidLogout", CallingConvention = CallingConvention.StdCall)]
+        [DllImport(dllFileName, EntryPoint = "LYSDK_LidLogout", CallingConvention = CallingConvention.StdCall)]
         private static extern int LYSDK_LidLogout();
 
         #region SDK回调函数定义
@@ -75,7 +75,7 @@ namespace getEvritraToken
             {
                 Console.WriteLine("why?");
                 int strLen = 1024;
-                StringBuilder infoBuf = new StringBuilder(1024);
+                StringBuilder infoBuf = new StringBuilder(strLen);
                 int result = LYSDK_LidGetLoginStatus(infoBuf, strLen);
                 Console.WriteLine("why?why?");
 
