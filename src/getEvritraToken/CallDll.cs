@@ -58,8 +58,7 @@ namespace getEvritraToken
             {
                 loginCallback = logincb;
                 logoutCallback = logoutcb;
-                int result = LYSDK_LidInit(LoginString, loginCallback, logoutCallback);
-                return result;
+                return LYSDK_LidInit(LoginString, loginCallback, logoutCallback);
             }
             catch (Exception err)
             {
@@ -76,7 +75,7 @@ namespace getEvritraToken
                 Console.WriteLine("why?");
                 int strLen = 1024;
                 StringBuilder infoBuf = new StringBuilder(strLen);
-                int result = LYSDK_LidGetLoginStatus(infoBuf, strLen);
+                LYSDK_LidGetLoginStatus(infoBuf, strLen);
                 Console.WriteLine("why?why?");
 
                 return infoBuf != null ? infoBuf.ToString() : null;
@@ -93,8 +92,7 @@ namespace getEvritraToken
         {
             try
             {
-                int result = LYSDK_LidLogin(hWndParent);
-                return result;
+                return LYSDK_LidLogin(hWndParent);
             }
             catch (Exception err)
             {
