@@ -14,11 +14,11 @@ namespace getEvritraToken
         static void Main(string[] args)
         {
             // 初始化
-            CallDll dllOne = new CallDll();
-            int ret = dllOne.Init();
+            CallDll callDll = new CallDll();
+            int ret = callDll.Init();
 
             //显示登陆框
-            ShowLogin shw = () =>
+            ShowLogin showLogin = () =>
             {
                 Form1 form = new Form1();
                 form.StartPosition = FormStartPosition.CenterScreen;
@@ -27,9 +27,9 @@ namespace getEvritraToken
             };
 
             //比对是否登陆成功
-            CheckLogin chk = () =>
+            CheckLogin checkLogin = () =>
             {
-                string loginInfo = dllOne.GetLoginStatus();
+                string loginInfo = callDll.GetLoginStatus();
 
                 try
                 {
@@ -75,25 +75,25 @@ namespace getEvritraToken
 
                     if (action == "logout") //调用退出登陆
                     {
-                        dllOne.Logout();
+                        callDll.Logout();
                         RemoveFile();
                     }
                     else if (action == "login") // 调用登陆，呼出登陆视窗
                     {
-                        shw();
+                        showLogin();
                     }
                     else if (action == "checkLogin")// 查询登陆状态
                     {
-                        chk();
+                        checkLogin();
                     }
                 }
                 else
                 {
-                    Output retVal = chk();
+                    Output retVal = checkLogin();
 
                     if (!retVal.loginStatus)
                     {
-                        shw();
+                        showLogin();
                     }
                 }
             }
